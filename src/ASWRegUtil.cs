@@ -156,7 +156,7 @@ namespace BelneLia.ASWXL {
                                               desc,
                                               fileLocation,
                                               keyLoadBehav,
-                                              bIsDirty: false,
+                                              loadAddin: false,
                                               productName: knownAddinInfo.ProductName);
           bravilioAddinInfo.DescriptionCU = knownAddinInfo.Description;
           bravilioAddinInfo.DescriptionLM = knownAddinInfo.DescriptionLM;
@@ -266,7 +266,7 @@ namespace BelneLia.ASWXL {
                                                   desc,
                                                   fileLocation,
                                                   keyLoadBehav,
-                                                  bIsDirty: false,
+                                                  loadAddin: false,
                                                   productName: knownAddinInfo.ProductName);
           bravilioAddinInfo.DescriptionCU = knownAddinInfo.Description;
           bravilioAddinInfo.DescriptionLM = knownAddinInfo.DescriptionLM;

@@ -319,9 +319,9 @@ namespace BelneLia.ASWXL
             {
                 if (failDueToAccessRestrictions)
                 {
-                    this.ErrorDesc = Properties.Resources.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
-                    string msg = Properties.Resources.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") 
-                        + "\r\n\r\n" + this.FriendlyName + "\r\n\r\n" + Properties.Resources.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
+                    this.ErrorDesc = Strings.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
+                    string msg = Strings.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") 
+                        + "\r\n\r\n" + this.FriendlyName + "\r\n\r\n" + Strings.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
                     string title = ASWXL.App.AppName;
                     System.Windows.MessageBox.Show(msg, title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                 }
@@ -699,14 +699,14 @@ namespace BelneLia.ASWXL
             // catch handles it.
             if ((regKeyCurrentUser == null) & (failDueToAccessRestrictions))
             {
-                this.ErrorDesc = Properties.Resources.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
-                string msg = Properties.Resources.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") + "\r\n\r\n" 
-                    + this.FriendlyName + Properties.Resources.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
+                this.ErrorDesc = Strings.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
+                string msg = Strings.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") + "\r\n\r\n" 
+                    + this.FriendlyName + Strings.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
                 string title = ASWXL.App.AppName;
                 System.Windows.MessageBox.Show(msg, title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                 // This overwrites the ErrorDesc set just above, so only the no-write-access text
                 // remains after the message box.
-                this.ErrorDesc = Properties.Resources.ResourceManager.GetString("ASW_NoWriteAccessAllowedForRegistryKey");
+                this.ErrorDesc = Strings.ResourceManager.GetString("ASW_NoWriteAccessAllowedForRegistryKey");
             }
 
             #endregion
@@ -723,7 +723,7 @@ namespace BelneLia.ASWXL
                 }
                 catch (Exception e)
                 {
-                    this.ErrorDesc = Properties.Resources.ResourceManager.GetString("ASW_FailedToWriteCULoadBehavior") + e.Message;
+                    this.ErrorDesc = Strings.ResourceManager.GetString("ASW_FailedToWriteCULoadBehavior") + e.Message;
                     return false;
                 }
                 // Syncing the original value here marks the entry clean, so IsDirty is false after

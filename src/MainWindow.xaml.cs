@@ -136,5 +136,6 @@ namespace BelneLia.ASWXL
         LoadAtStartup = 0x2,
         LoadOnDemand = 0x8,
         LoadFirstTimeThenOnDemand_Connect = 0x10,
+        LoadFirstTimeThenOnDemand_ShellExt = 0x20,
     }
 }
