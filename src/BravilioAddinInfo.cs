@@ -695,18 +695,18 @@ namespace BelneLia.ASWXL
             Microsoft.Win32.RegistryKey regKeyLocalMachineNoVersion = GetRegKey(RegHive.CurrentUser, this.ProgIDLM, true, true, ref failDueToAccessRestrictions);
             Microsoft.Win32.RegistryKey regKeyCurrentUser = GetRegKey(RegHive.CurrentUser, this.ProgIDCU, true, true, ref failDueToAccessRestrictions);
             // A null current-user key without an access failure shows no message; the SetValue
-            // calls below then throw NullReferenceException outside their try blocks, because no
-            // catch handles it.
+            // calls below then throw NullReferenceException, which their catch blocks record.
             if ((regKeyCurrentUser == null) & (failDueToAccessRestrictions))
             {
                 this.ErrorDesc = Strings.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
                 string msg = Strings.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") + "\r\n\r\n" 
-                    + this.FriendlyName + Strings.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
+                    + this.FriendlyName + "\r\n\r\n" + Strings.ResourceManager.GetString("ASW_TryRunningThisProgramAsAdministrator");
                 string title = ASWXL.App.AppName;
                 System.Windows.MessageBox.Show(msg, title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                 // This overwrites the ErrorDesc set just above, so only the no-write-access text
-                // remains after the message box.
+                // remains after the message box; nothing is written.
                 this.ErrorDesc = Strings.ResourceManager.GetString("ASW_NoWriteAccessAllowedForRegistryKey");
+                return false;
             }
 
             #endregion
@@ -736,10 +736,12 @@ namespace BelneLia.ASWXL
                 try
                 {
                     // With forceWrite, a failure here is only recorded in ErrorDesc; the code goes
-                    // on to the other keys and isGood stays true.
+                    // on to the other keys and isGood stays true. On success the original value is
+                    // synced, so the entry is clean and later ticks are written on OK.
                     regKeyCurrentUser.SetValue("LoadBehavior", this.LoadBehaviorRegCode);
                     regKeyCurrentUser.SetValue("Description", this.DescriptionCU);
                     regKeyCurrentUser.SetValue("FriendlyName", this.FriendlyNameCU);
+                    LoadAddinOrigVal = LoadAddin;
                 }
                 catch (Exception e)
                 {
