@@ -128,6 +128,7 @@ namespace BelneLia.ASWXL {
         string friendlyName = this.ReadAddinKeyValFriendlyName(key);
 
         int loadBehaviorVal = this.ReadAddinKeyValLoadBehaviorInt(key);
+        key.Close();
         // A negative value means LoadBehavior was missing or not an integer; such entries are left
         // out of both lists.
         if (loadBehaviorVal <0) { continue; }
@@ -186,7 +187,7 @@ namespace BelneLia.ASWXL {
         string progID = addinVal;
         // A vendor ProgID under CU that uses the LM naming is skipped because it was already
         // handled in the LM pass.
-        if (_dicBravilioProgIdLmToVerInfo.ContainsKey(progID)) { continue; }
+        if (_dicBravilioProgIdLmToVerInfo.ContainsKey(progID)) { key.Close(); continue; }
 
         // Are we able to get info about this addin?
         string fileLocation = this.GetFileLocation(progID);
@@ -200,6 +201,7 @@ namespace BelneLia.ASWXL {
         }
 
         int loadBehaviorVal = this.ReadAddinKeyValLoadBehaviorInt(key);
+        key.Close();
         if (loadBehaviorVal < 0) { continue; }
 
         var keyLoadBehav = this.GetRegEntryLoadBehavior(loadBehaviorVal);
@@ -227,9 +229,10 @@ namespace BelneLia.ASWXL {
         // get the product name for the processed add-in
         // compare the product name to check for multiple versions with the same product name
         // notify the user if multiple versions of the same product name found
-        var strProdName = string.Empty;
+        var strProdName = _dicBravilioProgIdToVerInfo[progID].ProductName;
         // Finds the product name of an already listed entry with this CU ProgID; if none exists
-        // strProdName stays empty and the next loop matches nothing, so the entry is added below.
+        // strProdName keeps the known product name, so the next loop still finds the product's
+        // other versions and the entry is added below.
         foreach (BravilioAddinInfo addInInfo in this.LstASWAddins) {
           if (string.CompareOrdinal(addInInfo.ProgIDCU, progID) == 0) {
             strProdName = addInInfo.ProductName;
@@ -638,7 +641,9 @@ namespace BelneLia.ASWXL {
       try {
         regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyName);
         if (regKey != null) {
+          var appKey = regKey;
           regKey = regKey.OpenSubKey(@"CurVer");
+          appKey.Close();
           if (regKey != null) {
             var csvDefVal = (string)(regKey.GetValue(""));
             if (!string.IsNullOrWhiteSpace(csvDefVal)) {
@@ -646,6 +651,7 @@ namespace BelneLia.ASWXL {
                 curVersion = csvDefVal.Substring(baseProgIdLen).TrimStart(".".ToCharArray());
               }
             }
+            regKey.Close();
           }
         }
       } catch {
@@ -693,9 +699,13 @@ namespace BelneLia.ASWXL {
 
       if (progIdRegKey != null) {
         guid = ReadSubKeyValString(progIdRegKey,"CLSID", string.Empty);
+        progIdRegKey.Close();
       }
 
-      if (string.IsNullOrWhiteSpace(guid)) { return string.Empty; }
+      if (string.IsNullOrWhiteSpace(guid)) {
+        if (classesRootKey != null) { classesRootKey.Close(); }
+        return string.Empty;
+      }
 
       progIdKey = new System.Text.StringBuilder();
       progIdKey.Append(@"CLSID\");
@@ -715,7 +725,9 @@ namespace BelneLia.ASWXL {
         } catch {
           // could be any number of reasons we can't reach registry here...just don't want to crash the app
         }
+        curAddInRegKey.Close();
       }
+      classesRootKey.Close();
 
       return fileLoc;
     }
@@ -783,6 +795,7 @@ namespace BelneLia.ASWXL {
         }
 
         object val = subKey.GetValue(valName);
+        if (subKey != key) { subKey.Close(); }
         if (val == null) { return string.Empty; }
 
         retVal = val.ToString();

@@ -308,8 +308,7 @@ namespace BelneLia.ASWXL
                 toHive = RegHive.LocalMachine;
             else
                 toHive = RegHive.CurrentUser;
-            // result stays false even after a successful SetValue, so this override returns false
-            // on success as well as on failure.
+            // result turns true only after a successful SetValue.
             result = false;     /// Going in pessimistically
             bool failDueToAccessRestrictions = false;
             // Opening with create set means a missing key is created before LoadBehavior is
@@ -335,14 +334,14 @@ namespace BelneLia.ASWXL
             try
             {
                 regKey.SetValue("LoadBehavior", this.LoadBehaviorRegCode);
+                result = true;
             }
             catch (Exception e)
             {
                 this.ErrorDesc = "Error setting LoadBehavior - " + e.Message;
+                regKey.Close();
                 return false;
             }
-            // The key is closed only on the success path; the early return in the catch above
-            // leaves it open.
             if (regKey != null)
                 regKey.Close();
             return result;
@@ -724,19 +723,20 @@ namespace BelneLia.ASWXL
                 catch (Exception e)
                 {
                     this.ErrorDesc = Strings.ResourceManager.GetString("ASW_FailedToWriteCULoadBehavior") + e.Message;
-                    return false;
+                    isGood = false;
                 }
                 // Syncing the original value here marks the entry clean, so IsDirty is false after
-                // a successful single write.
-                LoadAddinOrigVal = LoadAddin;
+                // a successful single write; a failed one stays dirty and its keys are closed below.
+                if (isGood)
+                    LoadAddinOrigVal = LoadAddin;
             }
             else
             {
                 // CU always handled
                 try
                 {
-                    // With forceWrite, a failure here is only recorded in ErrorDesc; the code goes
-                    // on to the other keys and isGood stays true. On success the original value is
+                    // With forceWrite, a failure here is recorded in ErrorDesc and makes isGood
+                    // false; the code goes on to the other keys. On success the original value is
                     // synced, so the entry is clean and later ticks are written on OK.
                     regKeyCurrentUser.SetValue("LoadBehavior", this.LoadBehaviorRegCode);
                     regKeyCurrentUser.SetValue("Description", this.DescriptionCU);
@@ -746,6 +746,7 @@ namespace BelneLia.ASWXL
                 catch (Exception e)
                 {
                     this.ErrorDesc = "Failed to write CU entries: " + e.Message;
+                    isGood = false;
                 }
                 if (regKeyLocalMachineNoVersion != null)
                 {
@@ -796,8 +797,7 @@ namespace BelneLia.ASWXL
         }
 
         /// <summary>
-        /// WriteAddinInfo closes the key only on success and always returns false, because result
-        /// is never set.
+        /// WriteAddinInfo closes the key; it returns true only when all three values were written.
         /// </summary>
         private bool WriteAddinInfo(Microsoft.Win32.RegistryKey key, string friendlyNameToWrite, string descToWrite,
             AddinLoadBehavior behavior, bool isEnabled)
@@ -815,9 +815,11 @@ namespace BelneLia.ASWXL
                     key.SetValue("FriendlyName", friendlyNameToWrite);
                     key.SetValue("Description", descToWrite);
                     key.SetValue("LoadBehavior", intVersion);
+                    result = true;
                 }
                 catch
                 {
+                    key.Close();
                     return false;
                 }
                 key.Close();
