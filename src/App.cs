@@ -5,7 +5,7 @@ using Microsoft.Win32;
 namespace BelneLia.ASWXL
 {
     /// <summary>
-    /// Interaction logic for App.xaml
+    /// The application; Main starts it with the main window.
     /// </summary>
     public class App : System.Windows.Application
     {
@@ -38,7 +38,7 @@ namespace BelneLia.ASWXL
         [System.STAThreadAttribute()]
         public static void Main()
         {
-            ASWXL.App app = new ASWXL.App();
+            App app = new App();
             app.InitializeComponent();
             app.Run();
         }
