@@ -116,13 +116,12 @@ namespace BelneLia.ASWXL {
         this.ErrorDesc = "Could not retrieve LM add-ins registry key";
         return false;
       }
-      foreach (string addinVal in regKeyLM.GetSubKeyNames()) {
-        if (string.IsNullOrWhiteSpace(addinVal)) { continue; }
+      foreach (string progID in regKeyLM.GetSubKeyNames()) {
+        if (string.IsNullOrWhiteSpace(progID)) { continue; }
 
-        var key = regKeyLM.OpenSubKey(addinVal);
+        var key = regKeyLM.OpenSubKey(progID);
         if (key == null) { continue; }
 
-        string progID = addinVal;
         string fileLocation = this.GetFileLocation(progID);
         string desc = this.ReadAddinKeyValDescription(key);
         string friendlyName = this.ReadAddinKeyValFriendlyName(key);
@@ -173,18 +172,17 @@ namespace BelneLia.ASWXL {
       }
 
       RegistryKey regKeyCU = _addinRegKeyCU;
-      var addinsWithUnknownLoadBehavs = new List<string>();
+      var conflictingAddinNames = new List<string>();
       if (regKeyCU == null) {
         this.ErrorDesc = "Could not retrieve Current User add-ins registry key";
         return false;
       }
-      foreach (string addinVal in regKeyCU.GetSubKeyNames()) {
-        if (string.IsNullOrWhiteSpace(addinVal)) { continue; }
+      foreach (string progID in regKeyCU.GetSubKeyNames()) {
+        if (string.IsNullOrWhiteSpace(progID)) { continue; }
 
-        RegistryKey key = regKeyCU.OpenSubKey(addinVal);
+        RegistryKey key = regKeyCU.OpenSubKey(progID);
         if (key == null) { continue; }
 
-        string progID = addinVal;
         // A vendor ProgID under CU that uses the LM naming is skipped because it was already
         // handled in the LM pass.
         if (_dicBravilioProgIdLmToVerInfo.ContainsKey(progID)) { key.Close(); continue; }
@@ -252,8 +250,8 @@ namespace BelneLia.ASWXL {
             } else {
               if (isAddinActive && addInInfo.LoadAddin) {
                 // check if we have already notified the user for this friendly name
-                if (!addinsWithUnknownLoadBehavs.Contains(addInInfo.FriendlyName)) {
-                  addinsWithUnknownLoadBehavs.Add(addInInfo.FriendlyName);
+                if (!conflictingAddinNames.Contains(addInInfo.FriendlyName)) {
+                  conflictingAddinNames.Add(addInInfo.FriendlyName);
                 }
               }
             }
@@ -282,15 +280,14 @@ namespace BelneLia.ASWXL {
       }
 
       // The message says settings were changed; the actual writing happens in the loop below.
-      if (addinsWithUnknownLoadBehavs.Count > 0) {
+      if (conflictingAddinNames.Count > 0) {
         var sb = new System.Text.StringBuilder();
         sb.Append("Multiple versions of the same add-in cannot be loaded by Excel at the same time.  To avoid a conflict, the 'Load Behavior' registry settings for following add-ins were changed:");
         sb.Append("\r\n\r\n");
-        foreach (var strVal in addinsWithUnknownLoadBehavs) {
+        foreach (var strVal in conflictingAddinNames) {
           sb.AppendLine(strVal);
         }
-        var nameMessage = App.AppName;
-        System.Windows.MessageBox.Show(sb.ToString(), nameMessage, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        System.Windows.MessageBox.Show(sb.ToString(), App.AppName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
       }
       // Every vendor entry is written back at load time, not only the conflicting ones.
       foreach (var bravilioAddinInfo in LstASWAddins) {
@@ -532,10 +529,10 @@ namespace BelneLia.ASWXL {
     /// Classifies by whether the excel.exe path contains "(x86)"; any path without it, however
     /// located, counts as 64 bit. Exceptions are swallowed so the caller can try the other hive.
     /// </summary>
-    private NumBits CheckKey(RegistryKey whichKey) {
+    private NumBits GetExcelBitsFromHive(RegistryKey hive) {
       NumBits ret = NumBits.Unknown;
       try {
-        var regKey = whichKey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\excel.exe", writable: false);
+        var regKey = hive.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\excel.exe", writable: false);
         if (regKey != null) {
           string regVal = regKey.GetValue(string.Empty).ToString();
           if (regVal.Contains("(x86)")) {
@@ -556,15 +553,12 @@ namespace BelneLia.ASWXL {
     /// HKLM is checked first; HKCU only when HKLM gives no answer.
     /// </summary>
     private NumBits GetInstalledExcelBits() {
-      NumBits ret = NumBits.Unknown;
-      RegistryKey hive = Registry.LocalMachine;
-      ret = CheckKey(hive);
+      NumBits ret = GetExcelBitsFromHive(Registry.LocalMachine);
       if (ret != NumBits.Unknown) {
         return ret;
       }
 
-      hive = Registry.CurrentUser;
-      return CheckKey(hive);
+      return GetExcelBitsFromHive(Registry.CurrentUser);
     }
 
     /// <summary>
@@ -631,24 +625,23 @@ namespace BelneLia.ASWXL {
     /// Returns the part after "Excel.Application." in CurVer, e.g. "Excel.Application.16" gives
     /// "16"; empty if the value is missing or has no suffix.
     /// </summary>
-    private string GetASWCurVerFromCLSID() {
+    private string GetExcelCurVer() {
       var curVersion = string.Empty;
       var baseProgId = "Excel.Application";
       var baseProgIdLen = baseProgId.Length;
-      var keyName = @"Excel.Application";
 
       RegistryKey regKey = null;
       try {
-        regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyName);
+        regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(baseProgId);
         if (regKey != null) {
           var appKey = regKey;
           regKey = regKey.OpenSubKey(@"CurVer");
           appKey.Close();
           if (regKey != null) {
-            var csvDefVal = (string)(regKey.GetValue(""));
-            if (!string.IsNullOrWhiteSpace(csvDefVal)) {
-              if (csvDefVal.StartsWith(baseProgId) && (csvDefVal.Length > baseProgIdLen)) {
-                curVersion = csvDefVal.Substring(baseProgIdLen).TrimStart(".".ToCharArray());
+            var curVerVal = (string)(regKey.GetValue(""));
+            if (!string.IsNullOrWhiteSpace(curVerVal)) {
+              if (curVerVal.StartsWith(baseProgId) && (curVerVal.Length > baseProgIdLen)) {
+                curVersion = curVerVal.Substring(baseProgIdLen).TrimStart(".".ToCharArray());
               }
             }
             regKey.Close();
@@ -683,7 +676,6 @@ namespace BelneLia.ASWXL {
       string guid = string.Empty;
       string fileLoc = string.Empty;
       var progIdKey = new System.Text.StringBuilder();
-      progIdKey.Append(@"");
       progIdKey.Append(progId);
       RegistryView view = ASWRegUtil.GetRegistryView(this.IsWow6432Node);
       RegistryKey classesRootKey = null;
@@ -821,12 +813,12 @@ namespace BelneLia.ASWXL {
     private List<BravilioAddInVersionInfo> _lstBravilioVersionInfo;
 
     /// <summary>
-    /// dictionary with all known ProgIDs
+    /// dictionary with all known ProgIDs, keyed by the LM ProgID
     /// </summary>
     private Dictionary<string, BravilioAddInVersionInfo> _dicBravilioProgIdLmToVerInfo;
 
     /// <summary>
-    /// dictionary with all known ProgIDs
+    /// dictionary with all known ProgIDs, keyed by the CU ProgID
     /// </summary>
     private Dictionary<string, BravilioAddInVersionInfo> _dicBravilioProgIdToVerInfo;
 
