@@ -347,7 +347,7 @@ namespace BelneLia.ASWXL
             return result;
         }
 
-        protected Microsoft.Win32.RegistryKey GetRegKey(RegHive hiveToWriteTo, string progIdName, bool createIfNeeded, bool writeAccess, ref bool failDueToAccessRestrictrion)
+        protected Microsoft.Win32.RegistryKey GetRegKey(RegHive hiveToWriteTo, string progIdName, bool createIfNeeded, bool writeAccess, ref bool failDueToAccessRestrictions)
         {
             Microsoft.Win32.RegistryKey result = null;
             // With no hive given and IsLM unset there is nothing to choose from; when a hive is
@@ -406,14 +406,12 @@ namespace BelneLia.ASWXL
             }
             catch (System.Security.SecurityException)
             {
-                failDueToAccessRestrictrion = true;
+                failDueToAccessRestrictions = true;
             }
             catch (Exception)
             {
             }
-            // The non-short-circuit & evaluates both sides, which is harmless here because both
-            // are plain bools.
-            if ((result == null) & (createIfNeeded))
+            if ((result == null) && (createIfNeeded))
             {
                 try
                 {
@@ -427,7 +425,7 @@ namespace BelneLia.ASWXL
             // failed for other reasons.
             if (result == null)
             {
-                failDueToAccessRestrictrion = true;
+                failDueToAccessRestrictions = true;
                 return null;
             }
             #endregion
@@ -633,16 +631,16 @@ namespace BelneLia.ASWXL
                 {
                     if (this.ParentLst != null)
                     {
-                        for (int L = 0; L < this.ParentLst.Count; L++)
+                        for (int i = 0; i < this.ParentLst.Count; i++)
                         {
-                            if (this == this.ParentLst[L])
+                            if (this == this.ParentLst[i])
                                 continue;
                             // Only one version of each product can be active at a time
-                            if (this.ProductName == this.ParentLst[L].ProductName)
+                            if (this.ProductName == this.ParentLst[i].ProductName)
                             {
                                 // Entries are compared by ProductName only, so two entries that
                                 // both have an empty product name also turn each other off.
-                                this.ParentLst[L].LoadAddin = false;        // Turn off all others
+                                this.ParentLst[i].LoadAddin = false;        // Turn off all others
                             }
                         }
                     }
@@ -689,13 +687,13 @@ namespace BelneLia.ASWXL
             // All three lookups share one access flag, so a failure on any key, not only the
             // current-user one, leaves it set; each call also creates its key when missing.
             Microsoft.Win32.RegistryKey regKeyLocalMachine = GetRegKey(RegHive.LocalMachine, this.ProgIDLM, true, true, ref failDueToAccessRestrictions);
-            // Despite the name, this opens the ProgIDLM key under the current-user hive; the
-            // forced write sets LoadBehavior 0 there while the machine-wide key gets 3.
-            Microsoft.Win32.RegistryKey regKeyLocalMachineNoVersion = GetRegKey(RegHive.CurrentUser, this.ProgIDLM, true, true, ref failDueToAccessRestrictions);
+            // The ProgIDLM key under the current-user hive; the forced write sets LoadBehavior 0
+            // there while the machine-wide key gets 3.
+            Microsoft.Win32.RegistryKey regKeyCurrentUserProgIdLM = GetRegKey(RegHive.CurrentUser, this.ProgIDLM, true, true, ref failDueToAccessRestrictions);
             Microsoft.Win32.RegistryKey regKeyCurrentUser = GetRegKey(RegHive.CurrentUser, this.ProgIDCU, true, true, ref failDueToAccessRestrictions);
             // A null current-user key without an access failure shows no message; the SetValue
             // calls below then throw NullReferenceException, which their catch blocks record.
-            if ((regKeyCurrentUser == null) & (failDueToAccessRestrictions))
+            if ((regKeyCurrentUser == null) && (failDueToAccessRestrictions))
             {
                 this.ErrorDesc = Strings.ResourceManager.GetString("ASW_RegistryKeyAccessFailed");
                 string msg = Strings.ResourceManager.GetString("ASW_DueToInsufficientAccessPrivileges") + "\r\n\r\n" 
@@ -748,15 +746,15 @@ namespace BelneLia.ASWXL
                     this.ErrorDesc = "Failed to write CU entries: " + e.Message;
                     isGood = false;
                 }
-                if (regKeyLocalMachineNoVersion != null)
+                if (regKeyCurrentUserProgIdLM != null)
                 {
                     try
                     {
                         // Failures writing either secondary key are swallowed silently, so
                         // ErrorDesc reflects only the current-user write.
-                        regKeyLocalMachineNoVersion.SetValue("LoadBehavior", 0);
-                        regKeyLocalMachineNoVersion.SetValue("Description", this.DescriptionLM);
-                        regKeyLocalMachineNoVersion.SetValue("FriendlyName", this.FriendlyNameLM);
+                        regKeyCurrentUserProgIdLM.SetValue("LoadBehavior", (int)AddinLoadBehavior.DoNotLoadAuto);
+                        regKeyCurrentUserProgIdLM.SetValue("Description", this.DescriptionLM);
+                        regKeyCurrentUserProgIdLM.SetValue("FriendlyName", this.FriendlyNameLM);
                     }
                     catch
                     {
@@ -781,8 +779,8 @@ namespace BelneLia.ASWXL
                 regKeyCurrentUser.Close();
             if (regKeyLocalMachine != null)
                 regKeyLocalMachine.Close();
-            if (regKeyLocalMachineNoVersion != null)
-                regKeyLocalMachineNoVersion.Close();
+            if (regKeyCurrentUserProgIdLM != null)
+                regKeyCurrentUserProgIdLM.Close();
             return isGood;
         }
 
@@ -805,16 +803,16 @@ namespace BelneLia.ASWXL
             bool result = false;
             // Same encoding as LoadBehaviorRegCode: the enabled flag adds one to the base behavior
             // value.
-            int intVersion = (int)behavior;
+            int lbCode = (int)behavior;
             if (isEnabled)
-                intVersion = intVersion + 1;
+                lbCode = lbCode + 1;
             if (key != null)
             {
                 try
                 {
                     key.SetValue("FriendlyName", friendlyNameToWrite);
                     key.SetValue("Description", descToWrite);
-                    key.SetValue("LoadBehavior", intVersion);
+                    key.SetValue("LoadBehavior", lbCode);
                     result = true;
                 }
                 catch
