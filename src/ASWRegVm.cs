@@ -80,16 +80,16 @@ namespace BelneLia.ASWXL {
       this.OnCloseRequest?.Invoke(this, new EventArgs());
     }
 
-    private RelayCommand _writeValsAndcloseRequest;
+    private RelayCommand _writeValsAndCloseRequest;
     public ICommand WriteValsAndCloseRequest {
       get {
-        if (this._writeValsAndcloseRequest == null) {
-          this._writeValsAndcloseRequest = new RelayCommand(
+        if (this._writeValsAndCloseRequest == null) {
+          this._writeValsAndCloseRequest = new RelayCommand(
             param => { this.RequestWriteAndCloseNow(); },
             param => { return this.IsWriteAndCloseEnabled(); }
           );
         }
-        return this._writeValsAndcloseRequest;
+        return this._writeValsAndCloseRequest;
       }
     }
 

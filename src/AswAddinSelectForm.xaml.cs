@@ -85,9 +85,9 @@ namespace BelneLia.ASWXL
 
             for (int i = 0; i < lstAswAddins.Items.Count; i++)
             {
-                // Casting both sides to object compares references, so an equal but distinct entry
+                // == on an item typed object compares references, so an equal but distinct entry
                 // is not picked.
-                if (lstAswAddins.Items[i] is BravilioAddinInfo && (object)(lstAswAddins.Items[i] as BravilioAddinInfo) == (object)srcObj)
+                if (lstAswAddins.Items[i] == srcObj)
                 {
                     lstAswAddins.SelectedIndex = i;
                     return;
@@ -102,7 +102,7 @@ namespace BelneLia.ASWXL
 
             for (int i = 0; i < lstNonAswAddins.Items.Count; i++)
             {
-                if (lstNonAswAddins.Items[i] is AddinInfo && (object)(lstNonAswAddins.Items[i] as AddinInfo) == (object)srcObj)
+                if (lstNonAswAddins.Items[i] == srcObj)
                 {
                     lstNonAswAddins.SelectedIndex = i;
                     return;
